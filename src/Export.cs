@@ -73,6 +73,7 @@ namespace HBSetup
                 // Recurses so nested subkeys are exported with their own full paths.
                 LoadSettings(regkey.CreateSubKey(keynames[i]));
             }
+            regkey.Close();
         }
 
         public void LoadHWAssigment()
@@ -81,16 +82,17 @@ namespace HBSetup
             String[] s = r.GetSubKeyNames();
             for (int i = 0; i < s.Length; i++)
             {
-                // A key without a matching shortcut path makes Substring throw; that button is
-                // skipped rather than aborting the export.
+                // A shortcut path without ".lnk" after the HButton\HButton prefix makes Substring
+                // throw; that button is skipped rather than aborting the export.
                 try
                 {
                     String key = s[i];
                     RegistryKey subkey = r.OpenSubKey(key);
                     String value = "";
                     object val = subkey.GetValue("Default");
+                    subkey.Close();
                     if (val != null) value = (String)val;
-                    if (value.IndexOf("HButton") > -1)
+                    if (value.IndexOf("HButton\\HButton") > -1)
                     {
                         // For a target like "\...\HButton\HButton3.lnk" this yields "3", the part
                         // between the HButton\HButton prefix and ".lnk".
@@ -104,6 +106,7 @@ namespace HBSetup
                 {
                 }
             }
+            r.Close();
         }
 
         public void importAll()
@@ -135,7 +138,7 @@ namespace HBSetup
             {
                 // Removes the whole existing tree first, so values absent from the file do not
                 // survive the import.
-                Registry.CurrentUser.CreateSubKey("Software").DeleteSubKeyTree("HButton");
+                Registry.CurrentUser.DeleteSubKeyTree("Software\\HButton");
             }
             catch (Exception)
             {
@@ -161,6 +164,7 @@ namespace HBSetup
                     {
                         rk.SetValue(valuename, s[2], RegistryValueKind.String);
                     }
+                    rk.Close();
                 }
             }
         }
@@ -189,6 +193,7 @@ namespace HBSetup
                 // The target is stored quoted, and Flags is reset to 0 for each assigned button.
                 rk.SetValue("Default", "\"" + programsdir + "\"");
                 rk.SetValue("Flags", 0);
+                rk.Close();
             }
         }
 

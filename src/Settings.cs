@@ -49,34 +49,39 @@ namespace HBSetup
             sr = fi.OpenText();
 
 
-            String input;
-            while ((input = sr.ReadLine()) != null)
+            try
             {
-                // Blank lines are skipped, as is any line not starting with '@' or '#'.
-                if (input.Length == 0)
+                String input;
+                while ((input = sr.ReadLine()) != null)
                 {
-                    continue;
-                }
-                if (input[0] == '@') //registry value
-                {
-                    int from = input.IndexOf(':');
-                    int to = input.IndexOf('=');
+                    // Blank lines are skipped, as is any line not starting with '@' or '#'.
+                    if (input.Length == 0)
+                    {
+                        continue;
+                    }
+                    if (input[0] == '@') //registry value
+                    {
+                        int from = input.IndexOf(':');
+                        int to = input.IndexOf('=');
 
-                    // Text after the first '=' is kept whole, so values may themselves contain
-                    // '='.
-                    string[] arr = { input.Substring(1, from - 1), input.Substring(from + 1, to - from - 1), input.Substring(to + 1) };
-                    regvalues.Add(arr);
-                }
-                if (input[0] == '#') // assigment
-                {
-                    int from = input.IndexOf('=');
-                    string[] arr = { input.Substring(1, from - 1), input.Substring(from + 1) };
-                    assignment.Add(arr);
+                        // Text after the first '=' is kept whole, so values may themselves contain
+                        // '='.
+                        string[] arr = { input.Substring(1, from - 1), input.Substring(from + 1, to - from - 1), input.Substring(to + 1) };
+                        regvalues.Add(arr);
+                    }
+                    if (input[0] == '#') // assigment
+                    {
+                        int from = input.IndexOf('=');
+                        string[] arr = { input.Substring(1, from - 1), input.Substring(from + 1) };
+                        assignment.Add(arr);
 
+                    }
                 }
             }
-
-            sr.Close();
+            finally
+            {
+                sr.Close();
+            }
         }
     }
 }
