@@ -180,7 +180,7 @@ namespace HBSetup
 
                 StringBuilder sb = new StringBuilder(256, 256);
                 // Folder id 2 is the Programs folder; the hard-coded path above is the fallback.
-                SHGetSpecialFolderPath((System.IntPtr)0, sb, SPECIAL_PROGRAMS, 0);
+                SHGetSpecialFolderPath(IntPtr.Zero, sb, SPECIAL_PROGRAMS, 0);
                 if (sb != null)
                 {
                     programsdir = sb.ToString();
