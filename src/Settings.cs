@@ -14,8 +14,7 @@ namespace HBSetup
         public void save(String filename)
         {
             FileInfo fi = new FileInfo(filename); 
-            StreamWriter sw = null;
-            sw = fi.CreateText();
+            StreamWriter sw = fi.CreateText();
 
 
             for (int i = 0; i < regvalues.Count; i++)
@@ -45,8 +44,7 @@ namespace HBSetup
             assignment.Clear();
 
             FileInfo fi = new FileInfo(filename);
-            StreamReader sr = null;
-            sr = fi.OpenText();
+            StreamReader sr = fi.OpenText();
 
 
             try
